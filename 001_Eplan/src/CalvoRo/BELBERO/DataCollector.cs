@@ -84,7 +84,7 @@ namespace CalvoRo.BELBERO
 					// returns the given default when it is unset.
 					if (function2.Category == (Function.Enums.Category)400)
 					{
-						if (WrapperObject.GetProperty(function2, (AnyPropertyId)(FunctionBaseProperty)20008, "") != "")
+						if (WrapperObject.getProperty(function2, (AnyPropertyId)(FunctionBaseProperty)20008, "") != "")
 						{
 							Cables.Add(function2.Name, function2);
 						}

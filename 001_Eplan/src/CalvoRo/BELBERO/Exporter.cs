@@ -14,10 +14,10 @@ namespace CalvoRo.BELBERO
 	{
 		public Exporter(Project project, string filename)
 		{
-			DataCollector dataCollector = null;
+			Eplan.Utils.Formats.BELBERO.Tallabex.DataCollector dataCollector = null;
 			try
 			{
-				dataCollector = new DataCollector(project);
+				dataCollector = new Eplan.Utils.Formats.BELBERO.Tallabex.DataCollector(project);
 			}
 			catch (Exception innerException)
 			{
@@ -34,15 +34,16 @@ namespace CalvoRo.BELBERO
 		}
 
 		/// <summary>
-		/// Fills the exchange wrapper from the collected devices, then writes it with the fixed
+		/// Fills the exchange wrapper from the collected devices and cables, then writes it with the fixed
 		/// header; each stage wraps failures with its own message.
 		/// </summary>
-		public void Export(Project project, DataCollector collection, string filename)
+		public void Export(Project project, Eplan.Utils.Formats.BELBERO.Tallabex.DataCollector collection, string filename)
 		{
 			Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Project project2 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Project(project);
 			try
 			{
 				project2.Devices(collection);
+				project2.Cables(collection);
 			}
 			catch (Exception innerException)
 			{

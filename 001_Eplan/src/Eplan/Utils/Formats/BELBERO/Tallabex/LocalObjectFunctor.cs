@@ -13,19 +13,19 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex
 		{}
 		#endregion
 
-		public static void setArtileProperties(Eplan.Utils.Formats.BELBERO.Tallabex.Object obj,
+		public static void setArtileProperties(Eplan.Utils.Formats.BELBERO.Object obj,
 			Function hFunction)
 		{
 			setArtileProperties(obj, null, hFunction, false, null);
 		}
 		
-		public static void setArtileProperties(Eplan.Utils.Formats.BELBERO.Tallabex.Object obj,
+		public static void setArtileProperties(Eplan.Utils.Formats.BELBERO.Object obj,
 		    Function hFunction, bool clipArticle)
 		{
 			setArtileProperties(obj, null, hFunction, clipArticle, null);
 		}
 		
-		public static void setArtileProperties(Eplan.Utils.Formats.BELBERO.Tallabex.Object obj, Eplan.Utils.Formats.BELBERO.Tallabex.Object obj2,
+		public static void setArtileProperties(Eplan.Utils.Formats.BELBERO.Object obj, Eplan.Utils.Formats.BELBERO.Object obj2,
 			Function hFunction, bool clipArticle, string esBelberoTag)
 		{
 				string artNum = obj.getProperty("wi.articleNumber");

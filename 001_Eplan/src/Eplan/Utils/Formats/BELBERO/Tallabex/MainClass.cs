@@ -1,7 +1,5 @@
 using Eplan.EplApi.Base;
 using Eplan.EplApi.DataModel;
-using Eplan.EplApi.DataModel.Graphics;
-using Eplan.EplApi.DataModel.MasterData;
 using System;
 using System.IO;
 using Eplan.EplApi.DataModel.EObjects;

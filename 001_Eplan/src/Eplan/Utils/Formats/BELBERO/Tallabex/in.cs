@@ -4,8 +4,7 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex
 {
 using System;
 
-using Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers;
-using Object = Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Object;
+using Object = Eplan.Utils.Formats.BELBERO.Object;
 
 using Eplan.EplApi.DataModel;
 using Eplan.EplApi.DataModel.EObjects;
@@ -18,7 +17,6 @@ using Eplan.EplApi.HEServices;
 using Eplan.EplApi.Base;
 using Eplan.EplApi.System;
 using System.IO;
-using Eplan.EplApi.DataModel.Graphics;
 
 using System.Xml;
 using System.Collections;
@@ -621,6 +619,11 @@ public class Log
    public static void Error(string message)
    {
       _stream.WriteLine("ERR: "+message);
+   }
+
+   public static void Error(string message, params object[] obj)
+   {
+      _stream.WriteLine("ERR: "+message, obj);
    }
 
    public static void WriteLine(string message)

@@ -13,14 +13,14 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
     public Cable(Object parent, Eplan.EplApi.DataModel.EObjects.Cable cable) : base(parent, cable, cable.Name, "wi.eCable")
     {
       // Replaces the name set by the base constructor with the full function name.
-      setName((string)getProperty(cable, Properties.FunctionBase.FUNCTIONNAME));
+      setName((string)getProperty(cable, Eplan.EplApi.DataModel.Properties.FunctionBase.FUNCTIONNAME));
 
       PropertyEntry[] propertiesToExport = new PropertyEntry[] {
-        new PropertyEntry("wi.location", Properties.FunctionBase.LOCATION),
-        new PropertyEntry("wi.type", Properties.Cable.CABLETYPE),
-        new PropertyEntry("wi.length", Properties.Cable.CABLELENGTH),
-        new PropertyEntry("wi.noConductors", Properties.Cable.NUMBEROFCONDUCTORS),
-        new PropertyEntry("wi.section", Properties.Cable.CONDUCTORSECTION),
+        new PropertyEntry("wi.location", Eplan.EplApi.DataModel.Properties.FunctionBase.LOCATION),
+        new PropertyEntry("wi.type", Eplan.EplApi.DataModel.Properties.Cable.CABLETYPE),
+        new PropertyEntry("wi.length", Eplan.EplApi.DataModel.Properties.Cable.CABLELENGTH),
+        new PropertyEntry("wi.noConductors", Eplan.EplApi.DataModel.Properties.Cable.NUMBEROFCONDUCTORS),
+        new PropertyEntry("wi.section", Eplan.EplApi.DataModel.Properties.Cable.CONDUCTORSECTION),
       };
 
       // Copies each listed P8 cable property onto its export key.

@@ -26,7 +26,7 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
     public override void Export(Object parent)
     {
       base.Export(parent);
-      setProperty("wi.level", func, Properties.Function.ASSIGNMENT_INDEX);
+      setProperty("wi.level", func, Eplan.EplApi.DataModel.Properties.Function.ASSIGNMENT_INDEX);
 
       ExportAccessories();
     }

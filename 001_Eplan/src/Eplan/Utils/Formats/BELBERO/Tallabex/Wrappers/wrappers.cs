@@ -1,7 +1,6 @@
 namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
 {
 using Eplan.EplApi.System;
-using Eplan.EplApi.DataModel.Graphics;
 using Eplan.EplApi.Base;
 using Eplan.EplApi.DataModel.EObjects;
 using Eplan.EplApi.DataModel;
@@ -157,13 +156,13 @@ using Property=Eplan.EplApi.DataModel.Properties;
 	
 	public class Accessory:Object
 	{
-		private Function func;
+		private Eplan.EplApi.DataModel.Function func;
 		private ArticleTag tag;
 
 		/// <summary>
 		/// The name is passed to the base constructor and then set again through setName.
 		/// </summary>
-		public Accessory(ArticleTag article_tag, Function function):base(null, article_tag.m_esName, article_tag.m_esType)
+		public Accessory(ArticleTag article_tag, Eplan.EplApi.DataModel.Function function):base(null, article_tag.m_esName, article_tag.m_esType)
 		{
 			func=function;
 			tag=article_tag;
@@ -214,9 +213,9 @@ using Property=Eplan.EplApi.DataModel.Properties;
 		private void setArticleProperties(string esPartNumber, Eplan.EplApi.DataModel.Article article)
 		{
 			ArticlePropertyList propsec=article.Properties;
-			setProperty("designation1", propsec, Properties.Article.ARTICLE_DESIGNATION1);
-			setProperty("designation2", propsec, Properties.Article.ARTICLE_DESIGNATION2);
-			setProperty("modelNumber", propsec, Properties.Article.ARTICLE_MODEL_NO);
+			setProperty("designation1", propsec, Eplan.EplApi.DataModel.Properties.Article.ARTICLE_DESIGNATION1);
+			setProperty("designation2", propsec, Eplan.EplApi.DataModel.Properties.Article.ARTICLE_DESIGNATION2);
+			setProperty("modelNumber", propsec, Eplan.EplApi.DataModel.Properties.Article.ARTICLE_MODEL_NO);
 			setProperty("p8.articleGroup", propsec.ARTICLE_PRODUCTGROUP);
 			setProperty("p8.articleSubgroup", propsec.ARTICLE_PRODUCTSUBGROUP);
 			setProperty("codeLetter", propsec.ARTICLE_CODELETTER);
@@ -248,7 +247,7 @@ using Property=Eplan.EplApi.DataModel.Properties;
 		public string m_esDescription;
 
 		//Constructor
-		public ArticleTag(Function func, int nIdxIn)
+		public ArticleTag(Eplan.EplApi.DataModel.Function func, int nIdxIn)
 		{
 			AnyPropertyId gId=Properties.Function.FUNC_SelArtBombingIndicator;
 			gId.Index=(short)nIdxIn;
@@ -314,40 +313,4 @@ using Property=Eplan.EplApi.DataModel.Properties;
 			}
 		}
 	}
-
-	#region BridgedPair container
-
-internal class BridgedPair
-{
-   public Function m_hF1;
-   public Function m_hF2;
-   public int Type;
-   public bool IsSmallBridge;
-
-   public BridgedPair(Function hF, Terminal.Bridge.BridgeInfo info)
-   {
-      this.m_hF1 = hF;
-      this.m_hF2 = info.BridgedFunction;
-
-      this.Type = info.Type;
-      this.IsSmallBridge = info.IsSmallBridge;
-   }
-
-   public override bool Equals(object ob)
-   {
-       BridgedPair lhs = ob as BridgedPair;
-       // This expression always evaluates to false.
-       return lhs == null && false;
-   }
-
-   //The rule is: If two objects compares equal, their hash code also has to be equal.
-   public override int GetHashCode()
-   {
-       // The hash is built from the text of each field's hash code, so both functions must be
-       // non-null.
-       return ((m_hF1.GetHashCode().ToString() + m_hF2.GetHashCode().ToString() + Type.GetHashCode().ToString() + IsSmallBridge.GetHashCode().ToString())).GetHashCode();
-   }
-
-   }
-	#endregion
 }
