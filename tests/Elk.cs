@@ -3,6 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Eplan.EplApi.DataModel;
+using Xunit;
+
+// The tests share the open project, the log and the parts database in the current directory.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests
 {
@@ -27,6 +31,15 @@ namespace Tests
 		}
 
 		public static Function Find(Project project, string name) => new DMObjectsFinder(project).GetFunctions(new FunctionsFilter { Name = name })[0];
+
+		/// <summary>A value as the project file holds it, "" when empty.</summary>
+		public static string Value(Function function, int id, int index = 0)
+		{
+			AnyPropertyId property = (Properties.Function)id;
+			property.Index = (short)index;
+			PropertyValue value = function.Properties.get_Property(property);
+			return value.IsEmpty ? "" : value.ToString();
+		}
 
 		public static XElement Child(XElement parent, string type, string name) =>
 			parent.Elements("object").Single(o => (string)o.Attribute("type") == type && (string)o.Attribute("name") == name);

@@ -40,6 +40,8 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex
 					    short propIndex=1;
 					    setProperty(hFunction, Property((AnyPropertyId)(Eplan.EplApi.DataModel.Properties.Function)20100, propIndex), artNum);
 					    setProperty(hFunction, Property((AnyPropertyId)(Eplan.EplApi.DataModel.Properties.Function)20102, propIndex), 1);
+					    // The tag beside the article is what ArticleTag reads back on export.
+					    if (esBelberoTag != null) setProperty(hFunction, Property(Eplan.EplApi.DataModel.Properties.Function.FUNC_SelArtBombingIndicator, propIndex), esBelberoTag);
 					}
 				}
 
