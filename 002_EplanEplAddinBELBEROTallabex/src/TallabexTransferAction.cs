@@ -28,10 +28,11 @@ namespace Eplan.EplAddin.BELBERO.Tallabex
                 // the project files unopened.
                 project1.Close();
                 try {
-                    Process process1 = Process.Start("TallabexTransfer", "/8 /Lde /Projectname \"" + text1 + "\"");
-                    // Blocks until the external program ends, so the project is not reopened while
-                    // it still runs.
-                    process1.WaitForExit();
+                    using (Process process1 = Process.Start("TallabexTransfer", "/8 /Lde /Projectname \"" + text1 + "\"")) {
+                        // Blocks until the external program ends, so the project is not reopened while
+                        // it still runs.
+                        process1.WaitForExit();
+                    }
                 }
                 finally {
                     // Runs even if starting the process fails, so the closed project is always
