@@ -48,7 +48,7 @@ namespace Tests
 		public void TechnicalCharacteristicsSplitIntoVoltageCurrentAndPower()
 		{
 			Project project = Elk.Open(
-				"<function name='-G1' category='700'><property id='29002' value='230V 500mA 2,3kW'/></function>" +
+				"<function name='-G1' category='700'><property id='29002' value='500mA 230V 2,3kW'/></function>" +
 				"<function name='-G2' category='700'><property id='29002' value='10A'/></function>");
 			Device g1 = new Device(null, Elk.Find(project, "-G1"), "-G1", "wi.powerSupply");
 			g1.Export(null);
@@ -60,6 +60,40 @@ namespace Tests
 			g2.Export(null);
 			Assert.Equal("", g2.getProperty("wi.voltage"));
 			Assert.Equal("10 A", g2.getProperty("wi.current"));
+		}
+
+		[Fact]
+		public void LooseTerminalIsAddedToItsLevelAsARail()
+		{
+			Project project = Elk.Open("<function name='-X9' category='1302'/>");
+			Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Project root = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Project(project);
+			root.NextLevel(root, new Hashtable { { "-X9", Elk.Find(project, "-X9") } });
+			Assert.Equal("wi.rail", root._objects.Single().getType());
+		}
+
+		[Fact]
+		public void MultiLevelBridgeIsReferencedFromTheFirstLevelTerminals()
+		{
+			Project project = Elk.Open("<function name='X' category='1301'/>" +
+				"<function name='X:1' category='1302' strip='X'/><function name='X:1.2' category='1302' strip='X' levelOf='X:1'/>" +
+				"<function name='X:2' category='1302' strip='X'/><function name='X:2.2' category='1302' strip='X' levelOf='X:2'/>" +
+				"<jumper from='X:1.2' to='X:2.2' type='1'/>");
+			Location location = new Location(null, "L");
+			TerminalStrip strip = new TerminalStrip(location, (Eplan.EplApi.DataModel.EObjects.TerminalStrip)Elk.Find(project, "X"), "X");
+			strip.Export(location);
+
+			long bridge = location._objects.Single(o => o.getType() == "wi.bridge").getId();
+			Assert.Equal(new[] { "X:1", "X:2" }, strip._objects.Where(t => t.getRefList().Any(r => r.Id == bridge)).Select(t => t.getProperty("p8.dbObjId")));
+		}
+
+		[Fact]
+		public void AccessoryOfAnUntaggedArticleExportsItsNumber()
+		{
+			Function f = Elk.Find(Elk.Open("<function name='-K' category='102'/>"), "-K");
+			ArticleTag tag = new ArticleTag(f, 1) { m_esArtNum = "ART", m_esName = "ART", m_esType = "wi.p8Article" };
+			Accessory accessory = new Accessory(tag, f);
+			accessory.Export(null);
+			Assert.Equal("ART", accessory.getProperty("wi.articleNumber"));
 		}
 
 		[Fact]

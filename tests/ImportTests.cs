@@ -51,7 +51,8 @@ namespace Tests
 			Assert.Equal("1", Elk.Value(level1, 20030));
 			Assert.Equal("2", Elk.Value(level2, 20034));
 			Assert.Equal("wi.extrasArtnums=ACC-A;ACC-B", Elk.Value(level1, 20090, 2));
-			// The bridge referenced by the level 2 terminal goes to the level 1 terminal before it.
+			// The bridge referenced by the level 2 terminal goes to the level 1 terminal before it,
+			// past a terminal without a level.
 			Assert.Equal("BR-1", Elk.Value(level1, 20100, 1));
 			Assert.Equal("", Elk.Value(level2, 20100, 1));
 			Assert.Equal(new[] { "PLC-1", "CARD-1", "CARD-2", "", "" }, Enumerable.Range(1, 5).Select(i => Elk.Value(plc, 20100, i)));

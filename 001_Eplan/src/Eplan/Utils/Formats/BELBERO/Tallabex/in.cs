@@ -71,7 +71,7 @@ using System.Collections;
         
         /// <summary>
         /// GetTempFileName creates an empty file and returns its name. The ".xml" name added to it
-        /// is a second file, and only that one is deleted in Dispose.
+        /// is a second file; Dispose deletes both.
         /// </summary>
         private string _filename = Path.GetTempFileName() + ".xml";
 
@@ -315,6 +315,7 @@ using System.Collections;
             }
 
             File.Delete(_filename);
+            File.Delete(Path.ChangeExtension(_filename, null));
          }
       }
    }
@@ -497,8 +498,8 @@ public class Importer : In
                      if (rCurrentObject != null) 
                      {
                         esBridgedTerms=rCurrentObject.getProperty("wi.level");
-                        // long.Parse throws here if an object in the list has an empty level.
-                        nLevel=long.Parse(esBridgedTerms);
+                        // An object with an empty level counts as level 0, as above.
+                        nLevel=esBridgedTerms!="" ? long.Parse(esBridgedTerms) : 0;
        
                         if (nLevel==1)
                         {

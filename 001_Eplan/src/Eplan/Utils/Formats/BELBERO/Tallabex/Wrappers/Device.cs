@@ -66,7 +66,8 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
         foreach (string[] strArray3 in strArray) //findIndexOf not used since can be multiple matches as the second type optional.
         {
           int num = text1.IndexOf(strArray3[1], startIndex);
-          if (num >= 0)
+          // Only the unit nearest the scan position is taken, so "2,5A 24V" gives "2,5 A" and "24 V".
+          if (num >= 0 && num == text1.IndexOfAny(new char[] { 'V', 'A', 'W' }, startIndex))
           {
             string text2 = text1.Substring(startIndex, num + 1 - startIndex);
             // Moves the scan past this unit so the next unit type searches only the rest of the

@@ -93,6 +93,7 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
             try
             {
               Function ff = new Function(parent, function, name, "wi.rail");  // Force a rail.
+              parent.addObject(ff);
               ff.Export(parent);
             }
             catch (System.Exception e)

@@ -82,9 +82,7 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
         foreach (Eplan.EplApi.DataModel.Function func in functions)
         {
           Eplan.EplApi.DataModel.EObjects.Terminal term = func as Eplan.EplApi.DataModel.EObjects.Terminal;
-          // The test is on func, not term, so functions that are not terminals go on to throw
-          // below and are swallowed by the empty catch.
-          if (func == null)
+          if (term == null)
             // not a terminal but a terminal type function
             continue;
 
@@ -105,8 +103,9 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
               ExportMultiLevelTerminal(bridges);  // Multi-level bridges are for Multiple connections from two terminals on same cable.
             }
           } //process bridges, to relate the (hierarchy of) Connections within the block.
-          catch (System.Exception)
+          catch (System.Exception e)
           {
+            Log.Error("Cannot export terminal '{0}': {1}", func.Name, e);
           }
         } //Pass through all functions in terminal strip, bridges and their corresponding terminals created during the loop
 
@@ -190,7 +189,7 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
         if (pObjAux == null)
           continue;
 
-        m_mapTerminals.Add(bridges[j].Term, new TerminalAndParent(pObjAux, pObjAux));
+        m_mapTerminals.Add(bridges[j].Term, new TerminalAndParent(pObjAux, pObj));
       }
     }
   }

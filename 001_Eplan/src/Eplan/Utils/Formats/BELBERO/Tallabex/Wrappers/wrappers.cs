@@ -172,23 +172,23 @@ using Property=Eplan.EplApi.DataModel.Properties;
 
 		/// <summary>
 		/// Only non-empty tag fields are written. A tag that stopped parsing early leaves null
-		/// fields, and calling Length on a null field throws here.
+		/// fields, and those are skipped like empty ones.
 		/// </summary>
 		public override void Export(Object parent)
 		{		
-			if (tag.m_esArtNum.Length>0)
+			if (!string.IsNullOrEmpty(tag.m_esArtNum))
 				setProperty("wi.articleNumber",tag.m_esArtNum);
 
-			if (tag.m_esWidth.Length>0)
+			if (!string.IsNullOrEmpty(tag.m_esWidth))
 				setProperty("wi.width", tag.m_esWidth);
 
-			if (tag.m_esComment.Length>0)
+			if (!string.IsNullOrEmpty(tag.m_esComment))
 				setProperty("wi.comment",tag.m_esComment);
 
-			if (tag.m_esCoordinates.Length>0)
+			if (!string.IsNullOrEmpty(tag.m_esCoordinates))
 				setProperty("wi.coordinates", tag.m_esCoordinates);
 
-			if (tag.m_esDescription.Length>0)
+			if (!string.IsNullOrEmpty(tag.m_esDescription))
 				setProperty("wi.description",tag.m_esDescription);
 		}
 
