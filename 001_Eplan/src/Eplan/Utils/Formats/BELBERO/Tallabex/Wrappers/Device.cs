@@ -50,6 +50,7 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
         new string[2]{ "wi.current", "A" },
         new string[2]{ "wi.power", "W" },
       };
+      char[] units = Array.ConvertAll(strArray, unit => unit[1][0]);
       // Prefixes are tried in this order; the empty prefix comes last so it is only used when no
       // scaled unit matches.
       string[] strArray2 = new string[4]
@@ -67,7 +68,7 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
         {
           int num = text1.IndexOf(strArray3[1], startIndex);
           // Only the unit nearest the scan position is taken, so "2,5A 24V" gives "2,5 A" and "24 V".
-          if (num >= 0 && num == text1.IndexOfAny(new char[] { 'V', 'A', 'W' }, startIndex))
+          if (num >= 0 && num == text1.IndexOfAny(units, startIndex))
           {
             string text2 = text1.Substring(startIndex, num + 1 - startIndex);
             // Moves the scan past this unit so the next unit type searches only the rest of the
