@@ -13,10 +13,10 @@ namespace CalvoRo
 		[STAThread]
 		private static int Main(string[] args)
 		{
-			string text = null;
-			string text2 = null;
-			string text3 = null;
-			string text4 = null;
+			string projectName = null;
+			string language = null;
+			string action = null;
+			string xmlPath = null;
 			Log.Init(Console.Error);
 			// Help is shown only when the first argument asks for it, and the exit status is 1
 			// just as on error.
@@ -36,71 +36,68 @@ namespace CalvoRo
 				Log.WriteLine(" All error are written into standard error stream. Each error message is in single line and starts with 'ERR: ' prefix.");
 				return 1;
 			}
-			string[] array = args;
-			for (int i = 0; i < array.Length; i++)
+			foreach (string arg in args)
 			{
-				string text5 = array[i].ToLower();
+				string option = arg.ToLower();
 				// Prefix tests are case-insensitive and the value follows directly, e.g.
 				// "/PC:\x.elk" gives "C:\x.elk". "/p" is checked before "/xml", and no option here
 				// begins with "/p" except the project one.
-				if (text5.StartsWith("/p"))
+				if (option.StartsWith("/p"))
 				{
-					text = array[i].Substring(2, array[i].Length - 2);
+					projectName = arg.Substring(2, arg.Length - 2);
 				}
-				else if (text5.StartsWith("/l"))
+				else if (option.StartsWith("/l"))
 				{
-					text2 = array[i].Substring(2, array[i].Length - 2);
+					language = arg.Substring(2, arg.Length - 2);
 				}
-				else if (text5.StartsWith("/xml"))
+				else if (option.StartsWith("/xml"))
 				{
-					text4 = array[i].Substring(4, array[i].Length - 4);
+					xmlPath = arg.Substring(4, arg.Length - 4);
 				}
-				else if (text5 == "/import")
+				else if (option == "/import")
 				{
-					text3 = "BribeliaImport";
+					action = "BribeliaImport";
 				}
-				else if (text5 == "/export")
+				else if (option == "/export")
 				{
-					text3 = "BribeliaExport";
+					action = "BribeliaExport";
 				}
 				else
 				{
 					// Unknown parameters are reported but do not stop the run.
-					Log.Error("Unbekannter Parameter: '{0}'", array[i]);
+					Log.Error("Unbekannter Parameter: '{0}'", arg);
 				}
 			}
 			// All four values are required; the first missing one ends with status 1.
-			if (text == null)
+			if (projectName == null)
 			{
 				Log.Error("Der /P<Projektname> Parameter wurde nicht übergeben.");
 				return 1;
 			}
-			if (text4 == null)
+			if (xmlPath == null)
 			{
 				Log.Error("Der /XML<Source/Destination> Datei Name wurde nicht übergeben.");
 				return 1;
 			}
-			if (text3 == null)
+			if (action == null)
 			{
 				Log.Error("Der /EXPORT oder /IMPORT Parameter wurde nicht übergeben.");
 				return 1;
 			}
-			if (text2 == null)
+			if (language == null)
 			{
 				Log.Error("Der /L Parameter wurde nicht übergeben.");
 				return 1;
 			}
-			int result;
 			try
 			{
-				result = Run(text3, text, text4, text2);
+				return Run(action, projectName, xmlPath, language);
 			}
 			catch (Exception ex)
 			{
 				Log.Error("Initialize EPLAN failed: '{0}'", ex);
 				return 1;
 			}
-			return result;
 		}
 
 		/// <summary>
@@ -121,9 +118,9 @@ namespace CalvoRo
 				Log.Error("Initialize EPLAN failed: '{0}'", ex);
 				return 1;
 			}
-			int result2 = new TransferActions().Process(action, projectName, xmlPath, language);
+			int result = new TransferActions().Process(action, projectName, xmlPath, language);
 			Free();
-			return result2;
+			return result;
 		}
 
 		private static void Free()

@@ -33,14 +33,14 @@ namespace CalvoRo
 			try
 			{
 				// The locking step is held for the whole action and released before EPLAN exits.
-				using (LockingStep lockingStep = new LockingStep())
+				using (new LockingStep())
 				{
 					DoAction(action, projectName, xmlPath);
 				}
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Log.Error("Action {0} failed: {1}.", action, ex2);
+				Log.Error("Action {0} failed: {1}.", action, ex);
 				result = 1;
 			}
 			try
@@ -49,9 +49,9 @@ namespace CalvoRo
 				eplApplication.Exit();
 				Log.WriteLine("Disconnected");
 			}
-			catch (Exception ex3)
+			catch (Exception ex)
 			{
-				Log.Error("Disconnecting error: {0}", ex3);
+				Log.Error("Disconnecting error: {0}", ex);
 				result = 1;
 			}
 			return result;
@@ -82,7 +82,7 @@ namespace CalvoRo
 				{
 					// Action strings must match those set by Program exactly; anything else
 					// throws.
-					if (!(action == "BribeliaImport"))
+					if (action != "BribeliaImport")
 					{
 						throw new ArgumentException(string.Format("Unknown action: {0}", action));
 					}
