@@ -28,7 +28,7 @@ namespace CalvoRo.BELBERO
 
 		public DataCollector(Project project)
 		{
-			Function.Enums.Category[] array = new Function.Enums.Category[16]
+			Function.Enums.Category[] categories = new Function.Enums.Category[]
 			{
 				(Function.Enums.Category)102,
 				(Function.Enums.Category)700,
@@ -48,58 +48,55 @@ namespace CalvoRo.BELBERO
 				(Function.Enums.Category)1301
 			};
 			// Used only as a set for fast membership tests on category; the values stay null.
-			Hashtable hashtable = new Hashtable();
-			Function.Enums.Category[] array2 = array;
-			foreach (Function.Enums.Category key in array2)
+			Hashtable types = new Hashtable();
+			foreach (Function.Enums.Category key in categories)
 			{
-				hashtable.Add(key, null);
+				types.Add(key, null);
 			}
 			Cables = new Hashtable();
-			DMObjectsFinder obj = new DMObjectsFinder(project);
+			DMObjectsFinder finder = new DMObjectsFinder(project);
 			FunctionsFilter filter = new FunctionsFilter();
-			Function[] functions = obj.GetFunctions(filter);
-			ArrayList arrayList = new ArrayList();
-			for (int j = 0; j < functions.Length; j++)
+			Function[] functions = finder.GetFunctions(filter);
+			ArrayList functionsOnAnyPage = new ArrayList();
+			foreach (Function function in functions)
 			{
-				Function function = functions[j];
 				Page page = function.Page;
 				// Keeps functions with no page and those on the two accepted page types; all
 				// others are dropped before merging.
 				if (page == null || page.PageType == (DocumentTypeManager.DocumentType)1 || page.PageType == (DocumentTypeManager.DocumentType)2)
 				{
-					arrayList.Add(function);
+					functionsOnAnyPage.Add(function);
 				}
 			}
 			// Merging collapses the representations of one device so each is considered once, via
 			// its first winner.
-			MergedFunction[] array3 = Eplan.EplApi.DataModel.MergedFunction.CreateMergedFunctions((Function[])arrayList.ToArray(typeof(Function)));
-			ArrayList arrayList2 = new ArrayList();
-			MergedFunction[] array4 = array3;
-			foreach (MergedFunction mergedFunction in array4)
+			MergedFunction[] mergedFunctions = MergedFunction.CreateMergedFunctions((Function[])functionsOnAnyPage.ToArray(typeof(Function)));
+			ArrayList processedFunctions = new ArrayList();
+			foreach (MergedFunction mergedFunction in mergedFunctions)
 			{
-				Function function2 = mergedFunction.FirstWinner as Function;
+				Function function = mergedFunction.FirstWinner as Function;
 				try
 				{
 					// Cables are only kept when the reference property is non-empty; GetProperty
 					// returns the given default when it is unset.
-					if (function2.Category == (Function.Enums.Category)400)
+					if (function.Category == (Function.Enums.Category)400)
 					{
-						if (WrapperObject.getProperty(function2, (AnyPropertyId)(FunctionBaseProperty)20008, "") != "")
+						if (WrapperObject.getProperty(function, (AnyPropertyId)(FunctionBaseProperty)20008, "") != "")
 						{
-							Cables.Add(function2.Name, function2);
+							Cables.Add(function.Name, function);
 						}
 					}
-					else if (hashtable.ContainsKey(function2.Category))
+					else if (types.ContainsKey(function.Category))
 					{
 						// Auxiliary functions are replaced by their main function, so several
 						// merged entries can resolve to the same device.
-						if (!function2.IsMainFunction)
+						if (!function.IsMainFunction)
 						{
-							function2 = function2.ParentFunction;
+							function = function.ParentFunction;
 						}
-						if (function2 != null)
+						if (function != null)
 						{
-							arrayList2.Add(function2);
+							processedFunctions.Add(function);
 						}
 					}
 				}
@@ -109,12 +106,12 @@ namespace CalvoRo.BELBERO
 			}
 			Devices = new Hashtable();
 			{
-				foreach (Function item in arrayList2)
+				foreach (Function item in processedFunctions)
 				{
 					FunctionBasePropertyList nameParts = item.NameParts;
 					// Order fixes the nesting depth of the tree; changing it reshapes the exported
 					// hierarchy. The empty prefix leaves that part's text bare.
-					DictionaryEntry[] array6 = new DictionaryEntry[7]
+					DictionaryEntry[] sequence = new DictionaryEntry[]
 					{
 						new DictionaryEntry((AnyPropertyId)(FunctionBaseProperty)1300, "=="),
 						new DictionaryEntry((AnyPropertyId)(FunctionBaseProperty)1100, "="),
@@ -124,40 +121,38 @@ namespace CalvoRo.BELBERO
 						new DictionaryEntry((AnyPropertyId)(FunctionBaseProperty)1500, "&"),
 						new DictionaryEntry((AnyPropertyId)(FunctionBaseProperty)1600, "#")
 					};
-					DictionaryEntry[] array7 = array6;
-					Hashtable hashtable3 = Devices;
-					DictionaryEntry[] array8 = array7;
-					foreach (DictionaryEntry dictionaryEntry in array8)
+					Hashtable subhash = Devices;
+					foreach (DictionaryEntry dictionaryEntry in sequence)
 					{
-						AnyPropertyId key2 = (AnyPropertyId)dictionaryEntry.Key;
-						string text;
+						AnyPropertyId partId = (AnyPropertyId)dictionaryEntry.Key;
+						string part;
 						// An absent name part skips its level instead of adding an empty node.
 						try
 						{
-							text = nameParts[key2].ToString();
+							part = nameParts[partId].ToString();
 						}
 						catch (Exception)
 						{
-							text = null;
+							part = null;
 						}
-						if (text != null)
+						if (part != null)
 						{
-							string key3 = (string)dictionaryEntry.Value + text;
-							if (hashtable3.ContainsKey(key3))
+							string hashkey = (string)dictionaryEntry.Value + part;
+							if (subhash.ContainsKey(hashkey))
 							{
-								hashtable3 = (Hashtable)hashtable3[key3];
+								subhash = (Hashtable)subhash[hashkey];
 								continue;
 							}
-							Hashtable hashtable4 = new Hashtable();
-							hashtable3.Add(key3, hashtable4);
-							hashtable3 = hashtable4;
+							Hashtable temp = new Hashtable();
+							subhash.Add(hashkey, temp);
+							subhash = temp;
 						}
 					}
 					try
 					{
 						// Duplicate names at the same leaf, including one main function reached
 						// from several auxiliaries, are ignored after the first.
-						hashtable3.Add(item.Name, item);
+						subhash.Add(item.Name, item);
 					}
 					catch (Exception)
 					{

@@ -27,9 +27,9 @@ namespace CalvoRo.BELBERO
 			{
 				Export(project, dataCollector, filename);
 			}
-			catch (Exception innerException2)
+			catch (Exception innerException)
 			{
-				throw new ApplicationException("Exporting collected devices failed.", innerException2);
+				throw new ApplicationException("Exporting collected devices failed.", innerException);
 			}
 		}
 
@@ -39,11 +39,11 @@ namespace CalvoRo.BELBERO
 		/// </summary>
 		public void Export(Project project, Eplan.Utils.Formats.BELBERO.Tallabex.DataCollector collection, string filename)
 		{
-			Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Project project2 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Project(project);
+			Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Project p8 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Project(project);
 			try
 			{
-				project2.Devices(collection);
-				project2.Cables(collection);
+				p8.Devices(collection);
+				p8.Cables(collection);
 			}
 			catch (Exception innerException)
 			{
@@ -52,17 +52,17 @@ namespace CalvoRo.BELBERO
 			try
 			{
 				Log.WriteLine("Saving objects to file: {0}", filename);
-				using (Out @out = new Out(project2))
+				using (Out belbero = new Out(p8))
 				{
 					// The header values are written as given; the reader of the file is expected
 					// to match them.
-					@out.Header("p8pib", "1.0", "http://www.w3.org/2001/XMLSchema-instance", "pbf.xsd", "en_US");
-					@out.Save(filename);
+					belbero.Header("p8pib", "1.0", "http://www.w3.org/2001/XMLSchema-instance", "pbf.xsd", "en_US");
+					belbero.Save(filename);
 				}
 			}
-			catch (Exception innerException2)
+			catch (Exception innerException)
 			{
-				throw new InvalidOperationException(string.Format("Unerwarteter Fehler wahrend des Erstellens der BELBERO/XML Export Datei: '{0}'.", project2), innerException2);
+				throw new InvalidOperationException(string.Format("Unerwarteter Fehler wahrend des Erstellens der BELBERO/XML Export Datei: '{0}'.", p8), innerException);
 			}
 		}
 	}
