@@ -43,17 +43,17 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
     /// </summary>
     private void setTechnicalCharacteristic()
     {
-      string text1 = Object.getProperty(this.func, Eplan.EplApi.DataModel.Properties.Function.TECHNICALCHARACTERISTICS, "");
-      string[][] strArray = new string[3][]
+      string characteristics = Object.getProperty(this.func, Eplan.EplApi.DataModel.Properties.Function.TECHNICALCHARACTERISTICS, "");
+      string[][] quantities = new string[][]
       {
-        new string[2]{ "wi.voltage", "V" },
-        new string[2]{ "wi.current", "A" },
-        new string[2]{ "wi.power", "W" },
+        new string[]{ "wi.voltage", "V" },
+        new string[]{ "wi.current", "A" },
+        new string[]{ "wi.power", "W" },
       };
-      char[] units = Array.ConvertAll(strArray, unit => unit[1][0]);
+      char[] units = Array.ConvertAll(quantities, quantity => quantity[1][0]);
       // Prefixes are tried in this order; the empty prefix comes last so it is only used when no
       // scaled unit matches.
-      string[] strArray2 = new string[4]
+      string[] prefixes = new string[]
         {
            "m"
           ,"k"
@@ -61,34 +61,34 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
           ,""
         };
       int startIndex = 0;
-      while (startIndex < text1.Length)
+      while (startIndex < characteristics.Length)
       {
-        string str = null;
-        foreach (string[] strArray3 in strArray) //findIndexOf not used since can be multiple matches as the second type optional.
+        string unit = null;
+        foreach (string[] quantity in quantities) //findIndexOf not used since can be multiple matches as the second type optional.
         {
-          int num = text1.IndexOf(strArray3[1], startIndex);
+          int unitIndex = characteristics.IndexOf(quantity[1], startIndex);
           // Only the unit nearest the scan position is taken, so "2,5A 24V" gives "2,5 A" and "24 V".
-          if (num >= 0 && num == text1.IndexOfAny(units, startIndex))
+          if (unitIndex >= 0 && unitIndex == characteristics.IndexOfAny(units, startIndex))
           {
-            string text2 = text1.Substring(startIndex, num + 1 - startIndex);
+            string value = characteristics.Substring(startIndex, unitIndex + 1 - startIndex);
             // Moves the scan past this unit so the next unit type searches only the rest of the
             // text.
-            startIndex = num + 1;
-            foreach (string init in strArray2)
+            startIndex = unitIndex + 1;
+            foreach (string prefix in prefixes)
             {
-              if (text2.IndexOf(init + strArray3[1]) >= 0)
+              if (value.IndexOf(prefix + quantity[1]) >= 0)
               {
-                text2 = text2.Replace(init + strArray3[1], "");
-                str = init + strArray3[1];
+                value = value.Replace(prefix + quantity[1], "");
+                unit = prefix + quantity[1];
                 break;
               }
             }
-            this.setProperty(strArray3[0], text2.Trim() + " " + str);
+            this.setProperty(quantity[0], value.Trim() + " " + unit);
           }
         }
         // Stops when a full round over all units finds nothing, which keeps the while loop from
         // running forever.
-        if (str == null)
+        if (unit == null)
           break;
       }
     }

@@ -41,8 +41,6 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
       // in key order. Duplicate keys cannot occur because they come from a Hashtable.
       foreach (System.Collections.DictionaryEntry obj in devices)
       {
-        string id = (string)obj.Key;
-
         Eplan.EplApi.DataModel.Function function = obj.Value as Eplan.EplApi.DataModel.Function;
 
         if (function == null || function.Category != Eplan.EplApi.DataModel.Function.Enums.Category.TERMINAL_STRIP)
@@ -75,7 +73,6 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
       // for the third pass.
       foreach (System.Collections.DictionaryEntry obj in devices)
       {
-        string id = (string)obj.Key;
         object o = obj.Value;
 
         if (o is Eplan.EplApi.DataModel.Function)
@@ -141,65 +138,65 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
     /// </summary>
     public static Function ExportFunction(Object parent, Eplan.EplApi.DataModel.Function function, string name)
     {
-      Function function1 = null;
+      Function wrapper = null;
       Eplan.EplApi.DataModel.Function.Enums.Category category = function.Category;
 
       switch (category)
       {
         case Eplan.EplApi.DataModel.Function.Enums.Category.TERMINAL:
-          function1 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Terminal(parent, (Eplan.EplApi.DataModel.EObjects.Terminal) function, name);
+          wrapper = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Terminal(parent, (Eplan.EplApi.DataModel.EObjects.Terminal) function, name);
           break;
         case Eplan.EplApi.DataModel.Function.Enums.Category.TERMINAL_STRIP:
-          function1 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.TerminalStrip(
+          wrapper = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.TerminalStrip(
                                  parent as Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Location, 
                                  (Eplan.EplApi.DataModel.EObjects.TerminalStrip) function,
                                  name);
           break;
         case Eplan.EplApi.DataModel.Function.Enums.Category.PLC_RELAY:
-          function1 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.plcRelais");
+          wrapper = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.plcRelais");
           break;
         case Eplan.EplApi.DataModel.Function.Enums.Category.AUTOMATION_DEVICE:
-          function1 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.automation");
+          wrapper = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.automation");
           break;
         case Eplan.EplApi.DataModel.Function.Enums.Category.SWITCH:
         case Eplan.EplApi.DataModel.Function.Enums.Category.SAFETY_SWITCH:
         case Eplan.EplApi.DataModel.Function.Enums.Category.CIRCUIT_BREAKER:
         case Eplan.EplApi.DataModel.Function.Enums.Category.MOTOR_PROTECTION_SWITCH:
-          function1 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.safetySwitch");
+          wrapper = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.safetySwitch");
           break;
         case Eplan.EplApi.DataModel.Function.Enums.Category.OVERVOLTAGE_PROTECTION:
         case Eplan.EplApi.DataModel.Function.Enums.Category.SURGE_ARRESTER:
-          function1 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.svp");
+          wrapper = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.svp");
           break;
         case Eplan.EplApi.DataModel.Function.Enums.Category.POWER_SUPPLY:
         case Eplan.EplApi.DataModel.Function.Enums.Category.TRANSFORMER:
         case Eplan.EplApi.DataModel.Function.Enums.Category.VOLTAGE_SOURCE:
         case Eplan.EplApi.DataModel.Function.Enums.Category.CURRENT_SOURCE:
         case Eplan.EplApi.DataModel.Function.Enums.Category.BATTERY:
-          function1 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.powerSupply");
+          wrapper = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.powerSupply");
           break;
         case Eplan.EplApi.DataModel.Function.Enums.Category.MONITORING_DEVICE:
-          function1 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.blackbox");
+          wrapper = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.blackbox");
           break;
         case Eplan.EplApi.DataModel.Function.Enums.Category.PLUG_DEVICE:
-          function1 = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.socket");
+          wrapper = new Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers.Device(parent, function, name, "wi.socket");
           break;
       }
 
       // Unmapped categories still export as a generic function, so data is not lost; the category
       // is logged by name and number.
-      if (function1 == null)
+      if (wrapper == null)
       {
-        function1 = new Function(parent, function);
+        wrapper = new Function(parent, function);
         Log.Error("Function category not found: [{1}] {0}", category, (int) category);
       }
 
       // The wrapper is added before Export, so it is already in the tree while its own children
       // and references are built.
-      parent.addObject(function1);
-      function1.Export(parent);
+      parent.addObject(wrapper);
+      wrapper.Export(parent);
 
-      return function1;
+      return wrapper;
     }
 
     /// <summary>
