@@ -18,23 +18,23 @@ namespace Eplan.EplAddin.BELBERO.Tallabex
         }
 
         private void AddMenuPoint() {
-            Eplan.EplApi.Gui.Menu menu1 = new Eplan.EplApi.Gui.Menu();
+            Eplan.EplApi.Gui.Menu menu = new Eplan.EplApi.Gui.Menu();
             try {
-                menu1.AddMenuItem("WP transfer data", "TallabexTransfer");
+                menu.AddMenuItem("WP transfer data", "TallabexTransfer");
             }
-            catch (Exception exception1) {
-                MessageBox.Show(exception1.Message);
+            catch (Exception exception) {
+                MessageBox.Show(exception.Message);
             }
         }
 
         public bool OnUnregister() {
-            Eplan.EplApi.Gui.Menu menu1 = new Eplan.EplApi.Gui.Menu();
+            Eplan.EplApi.Gui.Menu menu = new Eplan.EplApi.Gui.Menu();
             try {
                 // Removes the same text and command pair that AddMenuPoint added.
-                menu1.RemoveMenuItem("WP transfer data", "TallabexTransfer");
+                menu.RemoveMenuItem("WP transfer data", "TallabexTransfer");
             }
-            catch (Exception exception1) {
-                MessageBox.Show(exception1.Message);
+            catch (Exception exception) {
+                MessageBox.Show(exception.Message);
             }
             return true;
         }

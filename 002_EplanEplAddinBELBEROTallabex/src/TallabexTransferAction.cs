@@ -11,39 +11,39 @@ namespace Eplan.EplAddin.BELBERO.Tallabex
     {
         public bool Execute(ActionCallingContext ctx) {
             try {
-                Project project1 = null;
+                Project project = null;
                 try {
-                    SelectionSet set1 = new SelectionSet();
-                    project1 = set1.GetCurrentProject(false);
+                    SelectionSet selection = new SelectionSet();
+                    project = selection.GetCurrentProject(false);
                 }
-                catch (Exception exception1) {
-                    throw new ApplicationException("Cannot get current project.", exception1);
+                catch (Exception exception) {
+                    throw new ApplicationException("Cannot get current project.", exception);
                 }
-                if (project1 == null) {
+                if (project == null) {
                     MessageBox.Show("Please open project to transform.", "Error.");
                     return false;
                 }
-                string text1 = project1.ProjectFullName;
+                string projectName = project.ProjectFullName;
                 // The project is closed before the external program starts, so that program gets
                 // the project files unopened.
-                project1.Close();
+                project.Close();
                 try {
-                    using (Process process1 = Process.Start("TallabexTransfer", "/8 /Lde /Projectname \"" + text1 + "\"")) {
+                    using (Process process = Process.Start("TallabexTransfer", "/8 /Lde /Projectname \"" + projectName + "\"")) {
                         // Blocks until the external program ends, so the project is not reopened while
                         // it still runs.
-                        process1.WaitForExit();
+                        process.WaitForExit();
                     }
                 }
                 finally {
                     // Runs even if starting the process fails, so the closed project is always
                     // reopened.
-                    new ProjectManager().OpenProject(text1);
+                    new ProjectManager().OpenProject(projectName);
                 }
             }
-            catch (Exception exception2) {
+            catch (Exception exception) {
                 // Errors are shown here and still return true; only the no-project case returns
                 // false.
-                MessageBox.Show(exception2.Message, "Error during executing application.");
+                MessageBox.Show(exception.Message, "Error during executing application.");
             }
             return true;
         }
