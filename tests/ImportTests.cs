@@ -80,11 +80,11 @@ namespace Tests
 		public void MainArticleIsWrittenOnlyBelowLevelTwo()
 		{
 			Function f = Elk.Find(Elk.Open("<function name='-T' category='1302'/>"), "-T");
-			LocalObjectFunctor.setArtileProperties(Article("L2", "2"), f);
+			LocalObjectFunctor.setArticleProperties(Article("L2", "2"), f);
 			Assert.Equal("", Elk.Value(f, 20100, 1));
-			LocalObjectFunctor.setArtileProperties(Article("L1", "1"), f);
+			LocalObjectFunctor.setArticleProperties(Article("L1", "1"), f);
 			Assert.Equal("L1", Elk.Value(f, 20100, 1));
-			LocalObjectFunctor.setArtileProperties(Article("NONE"), f);
+			LocalObjectFunctor.setArticleProperties(Article("NONE"), f);
 			Assert.Equal("NONE", Elk.Value(f, 20100, 1));
 			Assert.Equal("1", Elk.Value(f, 20102, 1));
 		}
@@ -93,7 +93,7 @@ namespace Tests
 		public void ExtrasTakeFreeIndexesFromTwoOn()
 		{
 			Function f = Elk.Find(Elk.Open("<function name='-K' category='102'><property id='20100' index='2' value='KEEP'/></function>"), "-K");
-			LocalObjectFunctor.setArtileProperties(Article("", null, "X;Y,Z"), f);
+			LocalObjectFunctor.setArticleProperties(Article("", null, "X;Y,Z"), f);
 			Assert.Equal(new[] { "", "KEEP", "X", "Y", "Z" }, Enumerable.Range(1, 5).Select(i => Elk.Value(f, 20100, i)));
 			Assert.Equal("1", Elk.Value(f, 20102, 5));
 		}
@@ -123,7 +123,7 @@ namespace Tests
 			bridge.setProperty("wi.bridgedTerminals", "1/2");
 			bridge.setProperty("wi.comment", "note");
 			bridge.setProperty("wi.width", "5.2");
-			LocalObjectFunctor.setArtileProperties(bridge, null, f, false, Importer.getBELBEROTag(bridge, parent));
+			LocalObjectFunctor.setArticleProperties(bridge, null, f, false, Importer.getBELBEROTag(bridge, parent));
 
 			ArticleTag tag = new ArticleTag(f, 1);
 			Assert.Equal("WI", tag.m_esBelbero);

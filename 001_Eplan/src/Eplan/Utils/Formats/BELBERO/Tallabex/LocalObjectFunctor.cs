@@ -13,19 +13,19 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex
 		{}
 		#endregion
 
-		public static void setArtileProperties(Eplan.Utils.Formats.BELBERO.Object obj,
+		public static void setArticleProperties(Eplan.Utils.Formats.BELBERO.Object obj,
 			Function hFunction)
 		{
-			setArtileProperties(obj, null, hFunction, false, null);
+			setArticleProperties(obj, null, hFunction, false, null);
 		}
 		
-		public static void setArtileProperties(Eplan.Utils.Formats.BELBERO.Object obj,
+		public static void setArticleProperties(Eplan.Utils.Formats.BELBERO.Object obj,
 		    Function hFunction, bool clipArticle)
 		{
-			setArtileProperties(obj, null, hFunction, clipArticle, null);
+			setArticleProperties(obj, null, hFunction, clipArticle, null);
 		}
 		
-		public static void setArtileProperties(Eplan.Utils.Formats.BELBERO.Object obj, Eplan.Utils.Formats.BELBERO.Object obj2,
+		public static void setArticleProperties(Eplan.Utils.Formats.BELBERO.Object obj, Eplan.Utils.Formats.BELBERO.Object obj2,
 			Function hFunction, bool clipArticle, string esBelberoTag)
 		{
 				string artNum = obj.getProperty("wi.articleNumber");
@@ -125,7 +125,7 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex
 			Function hFunction = hDevice as Function;
 			if (hFunction == null) return;
 
-			setArtileProperties(obj, hFunction);
+			setArticleProperties(obj, hFunction);
 			Importer.processAccessory(hFunction, obj);
 		}
 		#endregion

@@ -11,10 +11,7 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex {
 
     	[STAThread]
         static int Main(string[] args) {
-           
-            int rez = Run(args);
-            
-            return rez;
+            return Run(args);
         }
 
 		static void Free() {

@@ -448,7 +448,7 @@ public class Importer : In
 
    public static void processAccessory(Function rhFunction, Object obj)
    {
-      LocalObjectFunctor.setArtileProperties(obj, rhFunction);
+      LocalObjectFunctor.setArticleProperties(obj, rhFunction);
    }
 
    /// <summary>
@@ -535,7 +535,7 @@ public class Importer : In
                            }
 
                            if (found!=true)
-                              LocalObjectFunctor.setArtileProperties(rObj, null, rFunction, false, esSpecArtNum);
+                              LocalObjectFunctor.setArticleProperties(rObj, null, rFunction, false, esSpecArtNum);
 
                            // Only the first level-1 object found is used.
                            break;
@@ -554,7 +554,7 @@ public class Importer : In
                   {
                      if (obj.getName()==s)
                      {
-                        LocalObjectFunctor.setArtileProperties(rObj, null, rhFunction, false, esSpecArtNum);
+                        LocalObjectFunctor.setArticleProperties(rObj, null, rhFunction, false, esSpecArtNum);
                         break;
                      }
                   }

@@ -39,18 +39,18 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
     {
       mapTerminals = hash;
 
-      string @name = "";
+      string name = "";
       foreach (Eplan.EplApi.DataModel.Function function in funcs)
       {
         if (mapTerminals.ContainsKey(function))
         {
-          @name += ((TerminalAndParent)mapTerminals[function]).pTerminal.getName();
-          @name += "/";
+          name += ((TerminalAndParent)mapTerminals[function]).pTerminal.getName();
+          name += "/";
         }
       }
-      @name = @name.Remove(@name.Length - 1, 1);
+      name = name.Remove(name.Length - 1, 1);
 
-      setProperty("wi.bridgedTerminals", @name);
+      setProperty("wi.bridgedTerminals", name);
       setProperty("wi.bridgeType", MapBridgeType(cat));
 
       Eplan.EplApi.DataModel.Function func = funcs[0];
@@ -71,7 +71,7 @@ namespace Eplan.Utils.Formats.BELBERO.Tallabex.Wrappers
           if (artr.Length > 0)
           {
             ArticleTag atag = new ArticleTag(func, i);
-            if (atag.m_esBelbero == "WI" && atag.m_esRef == @name && atag.m_esType == "wi.bridge")
+            if (atag.m_esBelbero == "WI" && atag.m_esRef == name && atag.m_esType == "wi.bridge")
             {
               base.setName(atag.m_esName);
               setProperty("wi.articleNumber", artr);
