@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Xml.Linq;
 
 namespace Eplan.Utils.Formats.BELBERO
@@ -11,7 +10,8 @@ namespace Eplan.Utils.Formats.BELBERO
 	public class In
 	{
 		private string _filename;
-		private List<Object> _objects = new List<Object>();
+		/// <summary>Holds the file's top-level objects as its children.</summary>
+		private Object _top = new Object(null, "", "");
 
 		public In(string filename)
 		{
@@ -29,11 +29,16 @@ namespace Eplan.Utils.Formats.BELBERO
 				XElement root = XDocument.Load(_filename).Root;
 				Dictionary<long, Object> byId = new Dictionary<long, Object>();
 				List<Object.Reference> references = new List<Object.Reference>();
-				_objects = root.Elements("object").Select(e => readObject(e, byId, references)).ToList();
+				Object top = new Object(null, "", "");
+				foreach (XElement element in root.Elements("object"))
+				{
+					top.addObject(readObject(element, byId, references));
+				}
 				foreach (Object.Reference reference in references)
 				{
 					byId.TryGetValue(reference.Id, out reference.Obj);
 				}
+				_top = top;
 				return true;
 			}
 			catch (Exception)
@@ -72,13 +77,7 @@ namespace Eplan.Utils.Formats.BELBERO
 		/// </summary>
 		public void actOnObjects(string type, ObjectFunctor functor)
 		{
-			foreach (Object obj in _objects)
-			{
-				if (obj.getType() == type)
-				{
-					functor.doBusiness(obj);
-				}
-			}
+			_top.actOnObjects(type, functor);
 		}
 	}
 }
